@@ -1220,6 +1220,7 @@ namespace talnoza.genCFDI33
                 ConectarDataBase();
                 if (pIsError) return;
                 //Verificar que no exista el cfdi del documento
+                Params.add("pk", PkDocumento);
                 if (Convert.ToInt32(Utils.QueryData.scalar("9524171A18CC40609CB17C7794208745", Params) ?? 0) > 0)
                     throw new Exception("Este documento ya cuenta con CFDI.");
                 decimal Impuestostemp = 0;
@@ -1669,6 +1670,7 @@ namespace talnoza.genCFDI33
                 ConectarDataBase();
                 if (pIsError) return;
                 //Validar que la venta no se haya timbrado
+                Params.add("pk", PkDocumento);
                 if (Convert.ToInt32(Utils.QueryData.scalar("9524171A18CC40609CB17C7794208745", Params) ?? 0) > 0)
                     throw new Exception("Este documento ya cuenta con CFDI.");
 
@@ -2337,7 +2339,7 @@ namespace talnoza.genCFDI33
             Dictionary<string, object> dict2 = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
 
             dict1["Content-Type"] = "application/json;charset=utf-8";
-            string url = "https://api.cfdi-service.example/comprobantes/cancelaciones/solicitar/";
+            string url = GetVariable("FXCA316x", "https://api.cfdi-service.example/comprobantes/cancelaciones/solicitar/");
             
             dict2["cti"] = CtaTimbrado;
             dict2["pwd"] = PwdCtaTimbrado;
@@ -2540,9 +2542,9 @@ namespace talnoza.genCFDI33
                 _AcuseCancelacion = "";
                 pIsError = true;
                 pLastError = ex;
-                // Unlike the sale cancellation, this path returns true even after an exception;
-                // IsError and LastError carry the failure.
-                return true;
+                // As in the sale cancellation, a failure returns false; IsError and LastError
+                // carry the failure.
+                return false;
             }
             finally
             {
@@ -2733,7 +2735,8 @@ namespace talnoza.genCFDI33
             }
         }
         /// <summary>
-        /// Mails every file of a CFDI, using the addresses stored for it and the SMTP settings.
+        /// Mails every file of a CFDI, using the addresses stored for it (or those confirmed in the
+        /// address dialog) and the SMTP settings.
         /// </summary>
         public void SenMailCfdi(string IdSat)
         {
@@ -2755,13 +2758,13 @@ namespace talnoza.genCFDI33
                 using (dlgMails dlg = new dlgMails())
                 {
                     // The address dialog appears when the setting asks for it or when no address
-                    // is stored. s1 is still the stored value, so what the user types is not used
-                    // for sending.
+                    // is stored; what the user confirms there replaces s1 for sending.
                     if (ShowDlg || string.IsNullOrWhiteSpace(s1))
                     {
                         dlg.txtMails.Text = s1;
                         if (dlg.ShowDialog() == DialogResult.Cancel)
                             throw new Exception("Cancelado por el usuario.");
+                        s1 = dlg.txtMails.Text;
                     }
                 }
                 Utils.WaitCursorInitialize();
@@ -2770,18 +2773,19 @@ namespace talnoza.genCFDI33
                     using (MailMessage mail = new MailMessage())
                     {
                         mail.From = new MailAddress(GetVariable("FXCA304x", ""), GetVariable("FXCA305x", "Facturación Electrónica"));
-                        // Each ';'-separated entry goes through MailAddress, which throws on an
-                        // empty entry, so a trailing ';' fails the send.
+                        // Each ';'-separated entry goes through MailAddress; empty entries, such as
+                        // the one after a trailing ';', are skipped.
                         string[] sE = s1.Split(';');
                         foreach (string sF in sE)
                         {
+                            if (string.IsNullOrWhiteSpace(sF)) continue;
                             mail.To.Add(new MailAddress(sF));
                         }
-                        // The same rule applies to CC: an empty setting gives one empty entry,
-                        // which MailAddress rejects.
+                        // The same rule applies to CC, so an empty setting adds no copy.
                         sE = GetVariable("FXCA307x", "").Split(';');
                         foreach (string sF in sE)
                         {
+                            if (string.IsNullOrWhiteSpace(sF)) continue;
                             mail.CC.Add(new MailAddress(sF));
                         }
                         // "$Referencia$" in the subject becomes "Serie-Folio", for example

@@ -1,0 +1,99 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Windows.Forms;
+using talnoza.genCFDI33;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace tests
+{
+    /// <summary>
+    /// Entorno común de las pruebas: la carpeta de trabajo es la del ejecutable (certificados,
+    /// XSLT y programas acompañantes), la carpeta del sustituto de timbrado es nueva en cada
+    /// corrida y el sustituto del servicio de cancelación escucha en 127.0.0.1. La base de datos
+    /// de demostración la carga tests/run.sh antes de correr las pruebas.
+    /// </summary>
+    public class Entorno : IDisposable
+    {
+        public static readonly string Base = AppDomain.CurrentDomain.BaseDirectory;
+        private readonly Process cancelacion;
+
+        public Entorno()
+        {
+            Environment.CurrentDirectory = Base;
+            Environment.SetEnvironmentVariable("TIMBRADO33_DIR", Path.Combine(Path.GetTempPath(), "timbrado33-pruebas-" + Process.GetCurrentProcess().Id));
+            cancelacion = Process.Start(new ProcessStartInfo("mono", "CancelService.exe") { UseShellExecute = false, WorkingDirectory = Base });
+            for (int i = 0; i < 50; i++)
+            {
+                try { using (new TcpClient("127.0.0.1", 18089)) break; }
+                catch (SocketException) { System.Threading.Thread.Sleep(200); }
+            }
+        }
+
+        /// <summary>
+        /// Un GenCFDI como lo prepara el anfitrión, sin el diálogo de atributos adicionales.
+        /// </summary>
+        public static GenCFDI Nuevo()
+        {
+            return new GenCFDI { CnnQName = "demo", AplicationName = "pruebas", CtaTimbrado = "demo", PwdCtaTimbrado = "demo", ShowDlgFormaPagoUsoCfdi = false, IdSatUsoCfdi = "G03" };
+        }
+
+        public void Dispose()
+        {
+            try { cancelacion.Kill(); } catch { }
+        }
+    }
+
+    [CollectionDefinition("bd")]
+    public class ColeccionBd : ICollectionFixture<Entorno> { }
+
+    /// <summary>
+    /// Responde desde la prueba los diálogos modales que abre la biblioteca: un temporizador del
+    /// mismo hilo revisa los formularios abiertos y le pasa cada uno, una sola vez, a 'responder'.
+    /// </summary>
+    public static class Dialogos
+    {
+        public static List<string> Responder(Action accion, Action<Form> responder)
+        {
+            var vistos = new HashSet<Form>();
+            var titulos = new List<string>();
+            using (var t = new Timer { Interval = 300 })
+            {
+                t.Tick += (s, e) =>
+                {
+                    foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                    {
+                        if (!f.Visible || !vistos.Add(f)) continue;
+                        titulos.Add(f.Text);
+                        responder(f);
+                    }
+                };
+                t.Start();
+                accion();
+            }
+            return titulos;
+        }
+
+        /// <summary>
+        /// Busca un control por nombre dentro del formulario.
+        /// </summary>
+        public static T Control<T>(Form f, string nombre) where T : Control
+        {
+            return (T)f.Controls.Find(nombre, true).First();
+        }
+
+        /// <summary>
+        /// Cierra un cuadro de mensaje (o cualquier formulario que no se espera) con Aceptar.
+        /// </summary>
+        public static void Cerrar(Form f)
+        {
+            f.DialogResult = DialogResult.OK;
+            f.Close();
+        }
+    }
+}
