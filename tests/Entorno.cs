@@ -15,8 +15,7 @@ namespace tests
     /// <summary>
     /// Entorno común de las pruebas: la carpeta de trabajo es la del ejecutable (certificados,
     /// XSLT y programas acompañantes), la carpeta del sustituto de timbrado es nueva en cada
-    /// corrida y el sustituto del servicio de cancelación escucha en 127.0.0.1. La base de datos
-    /// de demostración la carga tests/run.sh antes de correr las pruebas.
+    /// corrida y el sustituto del servicio de cancelación escucha en 127.0.0.1.
     /// </summary>
     public class Entorno : IDisposable
     {
@@ -33,6 +32,19 @@ namespace tests
                 try { using (new TcpClient("127.0.0.1", 18089)) break; }
                 catch (SocketException) { System.Threading.Thread.Sleep(200); }
             }
+        }
+
+        /// <summary>
+        /// Carga de nuevo la base de demostración, para que cada prueba empiece con los mismos datos.
+        /// </summary>
+        public static void Recargar()
+        {
+            string raiz = Base;
+            while (!File.Exists(Path.Combine(raiz, "stubs", "mariadb.sh"))) raiz = Path.GetDirectoryName(raiz.TrimEnd('/'));
+            var p = Process.Start(new ProcessStartInfo("bash", "stubs/mariadb.sh src/schema.mysql.sql example/demo/demo.sql") { UseShellExecute = false, WorkingDirectory = raiz, RedirectStandardOutput = true });
+            p.StandardOutput.ReadToEnd();
+            p.WaitForExit();
+            Assert.Equal(0, p.ExitCode);
         }
 
         /// <summary>
@@ -61,7 +73,7 @@ namespace tests
         public static List<string> Responder(Action accion, Action<Form> responder)
         {
             var vistos = new HashSet<Form>();
-            var titulos = new List<string>();
+            var textos = new List<string>();
             using (var t = new Timer { Interval = 300 })
             {
                 t.Tick += (s, e) =>
@@ -69,14 +81,14 @@ namespace tests
                     foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
                     {
                         if (!f.Visible || !vistos.Add(f)) continue;
-                        titulos.Add(f.Text);
+                        textos.Add(Texto(f));
                         responder(f);
                     }
                 };
                 t.Start();
                 accion();
             }
-            return titulos;
+            return textos;
         }
 
         /// <summary>
@@ -85,6 +97,15 @@ namespace tests
         public static T Control<T>(Form f, string nombre) where T : Control
         {
             return (T)f.Controls.Find(nombre, true).First();
+        }
+
+        /// <summary>
+        /// El texto de un cuadro de mensaje (MessageBoxForm de Mono), o el título de otro formulario.
+        /// </summary>
+        public static string Texto(Form f)
+        {
+            var campo = f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            return campo != null ? (string)campo.GetValue(f) : f.Text;
         }
 
         /// <summary>
