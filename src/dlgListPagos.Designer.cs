@@ -117,7 +117,7 @@ namespace talnoza.genCFDI33 {
         private System.Windows.Forms.Panel panel1;
         private System.Windows.Forms.Button btnAceptar;
         private System.Windows.Forms.Button btnCancel;
-        private System.Windows.Forms.Label label1;
+        protected System.Windows.Forms.Label label1;
         public System.Windows.Forms.DataGridView dgvData;
     }
 }

@@ -31,12 +31,23 @@ namespace talnoza.genCFDI33
         {
             if (dgvData.SelectedRows.Count == 0)
             {
-                Utils.Advertencia("Es necesario seleccione el pago a timbrar.");
+                Utils.Advertencia(MsgSinSeleccion);
                 dgvData.Focus();
                 return;
             }
-            RowSelId = Convert.ToInt32(dgvData.SelectedRows[0].Cells["PkAplCxc"].Value);
+            TomarSeleccion(dgvData.SelectedRows[0]);
             this.DialogResult = DialogResult.OK;
+        }
+
+        /// <summary> Mensaje cuando no se ha seleccionado ningún renglón </summary>
+        protected string MsgSinSeleccion = "Es necesario seleccione el pago a timbrar.";
+
+        /// <summary>
+        /// Toma la clave del renglón seleccionado
+        /// </summary>
+        protected virtual void TomarSeleccion(DataGridViewRow fila)
+        {
+            RowSelId = Convert.ToInt32(fila.Cells["PkAplCxc"].Value);
         }
 
         /// <summary>

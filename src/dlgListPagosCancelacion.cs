@@ -5,46 +5,27 @@ namespace talnoza.genCFDI33
 {
     /// <summary>
     /// Form utilizado para seleccionar el CFDI de pago a cancelar cuando la venta
-    /// tiene varios pagos timbrados
+    /// tiene varios pagos timbrados; es la misma lista de dlgListPagos
     /// </summary>
-    public partial class dlgListPagosCancelacion : Form
+    public class dlgListPagosCancelacion : dlgListPagos
     {
         /// <summary> Contiene el Id (UUID) del pago seleccionado </summary>
-        public string RowSelId;
+        public new string RowSelId;
 
         /// <summary>
         /// Constructor de la clase
         /// </summary>
         public dlgListPagosCancelacion()
         {
-            InitializeComponent();
-            // El llamador asigna el DataSource y oculta columnas antes de mostrar el form. Mono
-            // vuelve a generar las columnas (todas visibles) cuando se crea el handle del grid,
-            // por eso el handle se crea aquí, antes de que se asigne el DataSource.
-            IntPtr hGrid = dgvData.Handle;
+            this.Name = "dlgListPagosCancelacion";
+            this.Text = "Pagos timbrados [CFDI 3.3]";
+            this.label1.Text = "Seleccione el pago a cancelar:";
+            MsgSinSeleccion = "Es necesario seleccione el pago a cancelar.";
         }
 
-        /// <summary>
-        /// Responde al botón Aceptar del form
-        /// </summary>
-        private void btnAceptar_Click(object sender, EventArgs e)
+        protected override void TomarSeleccion(DataGridViewRow fila)
         {
-            if (dgvData.SelectedRows.Count == 0)
-            {
-                Utils.Advertencia("Es necesario seleccione el pago a cancelar.");
-                dgvData.Focus();
-                return;
-            }
-            RowSelId = Convert.ToString(dgvData.SelectedRows[0].Cells["Id"].Value);
-            this.DialogResult = DialogResult.OK;
-        }
-
-        /// <summary>
-        /// Responde al botón cancelar del form
-        /// </summary>
-        private void btnCancel_Click(object sender, EventArgs e)
-        {
-            this.DialogResult = DialogResult.Cancel;
+            RowSelId = Convert.ToString(fila.Cells["Id"].Value);
         }
     }
 }
