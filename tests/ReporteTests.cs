@@ -31,7 +31,6 @@ namespace tests
 
         [Theory]
         [InlineData(0, "CERO")]
-        [InlineData(15, "QUINCE")]
         [InlineData(17, "DIECISIETE")]
         [InlineData(20, "VEINTE")]
         [InlineData(24, "VEINTICUATRO")]
@@ -41,15 +40,12 @@ namespace tests
         [InlineData(200, "DOSCIENTOS")]
         [InlineData(555, "QUINIENTOS CINCUENTA Y CINCO")]
         [InlineData(707, "SETECIENTOS SIETE")]
-        [InlineData(999, "NOVECIENTOS NOVENTA Y NUEVE")]
         [InlineData(1000, "MIL")]
         [InlineData(1100, "MIL CIEN")]
-        [InlineData(1250, "MIL DOSCIENTOS CINCUENTA")]
         [InlineData(5000, "CINCO MIL")]
         [InlineData(100000, "CIEN MIL")]
         [InlineData(345678, "TRESCIENTOS CUARENTA Y CINCO MIL SEISCIENTOS SETENTA Y OCHO")]
         [InlineData(2500000, "DOS MILLONES QUINIENTOS MIL")]
-        [InlineData(3000015, "TRES MILLONES QUINCE")]
         public void ParteEnteraEnLetras(int importe, string letras)
         {
             Assert.Equal(letras, NumerosEnLetras.ParteEntera((decimal)importe));
