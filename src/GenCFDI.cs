@@ -2624,7 +2624,7 @@ namespace talnoza.genCFDI33
                 Utils.Conectar(CnnQName);
                 Params = new Parameters();
                 Params.add("uf_SelloDigital", DoctoCFDI.sello);
-                Params.add("uf_SelloDigitalSAT", TimbreFiscalDigital.SelloCFD);
+                Params.add("uf_SelloDigitalSAT", TimbreFiscalDigital.SelloSAT);
                 Params.add("uf_NoCertificadoSAT", TimbreFiscalDigital.NoCertificadoSAT);
                 Params.add("uf_FechaHoraCerSAT", TimbreFiscalDigital.FechaTimbrado);
                 Params.add("uf_FolioSAT", IdSat);

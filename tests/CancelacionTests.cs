@@ -41,9 +41,9 @@ namespace tests
             var textos = Dialogos.Responder(() => r = gen.CancelarVta(1), Motivo(1));
             Assert.True(r, gen.GetMsgLastError());
             Assert.Equal(new[] { "Motivo de cancelación", "Se ha enviado la petición de cancelación correctamente." }, textos);
-            Assert.Equal("1", ApoyoVentas.Valor("SELECT StatusCancelacion FROM cfdi WHERE uf_FolioSAT = @p", uuid));
-            Assert.NotNull(ApoyoVentas.Valor("SELECT FechaCancelacion FROM cfdi WHERE uf_FolioSAT = @p", uuid));
-            Assert.Equal("False", ApoyoVentas.Valor("SELECT Timbrado FROM venta WHERE Sys_PK = @p", 1));
+            Assert.Equal("1", Entorno.Valor("SELECT StatusCancelacion FROM cfdi WHERE uf_FolioSAT = @p", uuid));
+            Assert.NotNull(Entorno.Valor("SELECT FechaCancelacion FROM cfdi WHERE uf_FolioSAT = @p", uuid));
+            Assert.Equal("False", Entorno.Valor("SELECT Timbrado FROM venta WHERE Sys_PK = @p", 1));
             // El sustituto del servicio (FXCA316x) recibió la petición con el motivo 02
             string acuse = Path.Combine(Environment.GetEnvironmentVariable("TIMBRADO33_DIR"), uuid + ".cancelado");
             Assert.Contains("\"motivo\":\"02\"", File.ReadAllText(acuse));
@@ -58,7 +58,7 @@ namespace tests
             Assert.Equal("El documento ya se encuentra cancelado.", gen.GetMsgLastError());
             textos = Dialogos.Responder(() => Assert.False(gen.CancelarVta(8)), Dialogos.Cerrar);
             Assert.Equal(new[] { "El documento cuenta con al menos un pago vigente" }, textos);
-            Assert.Equal("0", ApoyoVentas.Valor("SELECT StatusCancelacion FROM cfdi WHERE uf_IVenta = @p AND uf_Tipo = 3", 8));
+            Assert.Equal("0", Entorno.Valor("SELECT StatusCancelacion FROM cfdi WHERE uf_IVenta = @p AND uf_Tipo = 3", 8));
         }
 
         [Fact]
@@ -80,7 +80,7 @@ namespace tests
             Assert.False(r);
             Assert.True(abierto);
             Assert.Equal(new[] { "Motivo de cancelación", "El campo Folio de sustitución es requerido" }, textos);
-            Assert.Equal("0", ApoyoVentas.Valor("SELECT StatusCancelacion FROM cfdi WHERE uf_IVenta = @p AND uf_Tipo = 3", 6));
+            Assert.Equal("0", Entorno.Valor("SELECT StatusCancelacion FROM cfdi WHERE uf_IVenta = @p AND uf_Tipo = 3", 6));
         }
 
         [Fact]
@@ -94,7 +94,7 @@ namespace tests
             Assert.True(gen.IsError);
             Assert.Contains("404", gen.GetMsgLastError());
             Assert.Equal(new[] { "Motivo de cancelación" }, textos);
-            Assert.Equal("0", ApoyoVentas.Valor("SELECT StatusCancelacion FROM cfdi WHERE uf_IVenta = @p AND uf_Tipo = 3", 6));
+            Assert.Equal("0", Entorno.Valor("SELECT StatusCancelacion FROM cfdi WHERE uf_IVenta = @p AND uf_Tipo = 3", 6));
         }
     }
 }

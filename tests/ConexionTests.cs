@@ -15,22 +15,6 @@ namespace tests
     {
         public ConexionTests() { Entorno.Recargar(); }
 
-        /// <summary>
-        /// Consulta directa a la base de demostración, con la cadena de connections.ini.
-        /// </summary>
-        internal static object Escalar(string sql, object pk = null)
-        {
-            string cadena = File.ReadAllLines(Path.Combine(Entorno.Base, "connections.ini"))
-                .Select(l => l.Trim()).First(l => l.StartsWith("connection=")).Substring("connection=".Length);
-            using (var cnn = new MySqlConnection(cadena))
-            using (var cmd = new MySqlCommand(sql, cnn))
-            {
-                cnn.Open();
-                cmd.Parameters.AddWithValue("@pk", pk);
-                return cmd.ExecuteScalar();
-            }
-        }
-
         [Fact]
         public void ConectarDataBasePorNombre()
         {
@@ -79,16 +63,16 @@ namespace tests
         [Fact]
         public void ResetAbonosRegresaElSaldoYBorraLosAbonos()
         {
-            Assert.Equal(1000m, Escalar("SELECT XAplicar FROM dcxc WHERE Sys_PK = @pk", 4));
+            Assert.Equal(1000m, decimal.Parse(Entorno.Valor("SELECT XAplicar FROM dcxc WHERE Sys_PK = @p", 4), System.Globalization.CultureInfo.InvariantCulture));
             string r = null;
             var textos = Dialogos.Responder(() => r = new Correcciones().ResetAbonos(4, "demo"), Dialogos.Cerrar);
             Assert.Empty(textos);
             Assert.Equal("Exito", r);
             // 1000.00 pendiente + 1000.00 + 900.00 aplicados
-            Assert.Equal(2900m, Escalar("SELECT XAplicar FROM dcxc WHERE Sys_PK = @pk", 4));
-            Assert.Equal(0L, Escalar("SELECT COUNT(*) FROM AplCxC WHERE AplicadoA = @pk", 4));
+            Assert.Equal(2900m, decimal.Parse(Entorno.Valor("SELECT XAplicar FROM dcxc WHERE Sys_PK = @p", 4), System.Globalization.CultureInfo.InvariantCulture));
+            Assert.Equal("0", Entorno.Valor("SELECT COUNT(*) FROM AplCxC WHERE AplicadoA = @p", 4));
             // Los abonos de otras cuentas no se tocan
-            Assert.Equal(2L, Escalar("SELECT COUNT(*) FROM AplCxC WHERE AplicadoA = @pk", 8));
+            Assert.Equal("2", Entorno.Valor("SELECT COUNT(*) FROM AplCxC WHERE AplicadoA = @p", 8));
         }
 
         [Fact]
@@ -106,8 +90,8 @@ namespace tests
             gen.GenNotaDeCredito(5);
             Assert.True(gen.IsError);
             Assert.Equal("Este documento ya cuenta con CFDI.", gen.GetMsgLastError());
-            Assert.Equal(1L, Escalar("SELECT COUNT(*) FROM cfdi WHERE uf_IVenta = @pk", 10));
-            Assert.Equal(1L, Escalar("SELECT COUNT(*) FROM cfdi WHERE uf_IVenta = @pk", 5));
+            Assert.Equal("1", Entorno.Valor("SELECT COUNT(*) FROM cfdi WHERE uf_IVenta = @p", 10));
+            Assert.Equal("1", Entorno.Valor("SELECT COUNT(*) FROM cfdi WHERE uf_IVenta = @p", 5));
         }
     }
 }

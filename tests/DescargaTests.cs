@@ -38,11 +38,10 @@ namespace tests
             var tfd = ApoyoVentas.Nodo(ApoyoVentas.Nodo(c, "Complemento"), "TimbreFiscalDigital");
             Assert.Contains("UUID=\"" + uuid + "\"", File.ReadAllText(f));
             const string sql = "SELECT {0} FROM cfdi WHERE uf_FolioSAT = @p";
-            Assert.Equal(c.GetAttribute("Sello"), ApoyoVentas.Valor(string.Format(sql, "uf_SelloDigital"), uuid));
-            // La biblioteca guarda aquí el SelloCFD del timbre (no el SelloSAT)
-            Assert.False(string.IsNullOrEmpty(ApoyoVentas.Valor(string.Format(sql, "uf_SelloDigitalSAT"), uuid)));
-            Assert.Equal(tfd.GetAttribute("NoCertificadoSAT"), ApoyoVentas.Valor(string.Format(sql, "uf_NoCertificadoSAT"), uuid));
-            Assert.Equal(tfd.GetAttribute("FechaTimbrado"), ApoyoVentas.Valor(string.Format(sql, "uf_FechaHoraCerSAT"), uuid));
+            Assert.Equal(c.GetAttribute("Sello"), Entorno.Valor(string.Format(sql, "uf_SelloDigital"), uuid));
+            Assert.Equal(tfd.GetAttribute("SelloSAT"), Entorno.Valor(string.Format(sql, "uf_SelloDigitalSAT"), uuid));
+            Assert.Equal(tfd.GetAttribute("NoCertificadoSAT"), Entorno.Valor(string.Format(sql, "uf_NoCertificadoSAT"), uuid));
+            Assert.Equal(tfd.GetAttribute("FechaTimbrado"), Entorno.Valor(string.Format(sql, "uf_FechaHoraCerSAT"), uuid));
         }
 
         [Fact]
@@ -62,7 +61,7 @@ namespace tests
             gen.DownloadCfdi(uuid, false);
             RevisarDescarga(gen, uuid);
             // Con otro RFC en FXCA101 el servicio ya no entrega el comprobante
-            ApoyoVentas.Valor("UPDATE variables SET Valor = @p WHERE Nombre = 'FXCA101'", "XYZ010101AB1");
+            Entorno.Valor("UPDATE variables SET Valor = @p WHERE Nombre = 'FXCA101'", "XYZ010101AB1");
             gen.DownloadCfdi(uuid, true);
             Assert.True(gen.IsError);
         }

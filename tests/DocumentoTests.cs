@@ -108,7 +108,7 @@ namespace tests
 
             // ToString es el documento enviado a timbrar; la tabla cfdi guarda el timbrado
             Assert.Equal(c.GetAttribute("Sello"), XDoc(gen.ToString()).DocumentElement.GetAttribute("Sello"));
-            Assert.Equal(1L, ConexionTests.Escalar("SELECT COUNT(*) FROM cfdi WHERE uf_IVenta = 1 AND uf_Tipo = 3 AND uf_FolioSAT = @pk", uuid));
+            Assert.Equal("1", Entorno.Valor("SELECT COUNT(*) FROM cfdi WHERE uf_IVenta = 1 AND uf_Tipo = 3 AND uf_FolioSAT = @p", uuid));
         }
 
         private static XmlDocument XDoc(string xml)

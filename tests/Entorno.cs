@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using MySqlConnector;
 using System.Net.Sockets;
 using System.Windows.Forms;
 using talnoza.genCFDI33;
@@ -53,6 +54,23 @@ namespace tests
         public static GenCFDI Nuevo()
         {
             return new GenCFDI { CnnQName = "demo", AplicationName = "pruebas", CtaTimbrado = "demo", PwdCtaTimbrado = "demo", ShowDlgFormaPagoUsoCfdi = false, IdSatUsoCfdi = "G03" };
+        }
+
+        /// <summary>
+        /// Primer valor de una consulta directa a la base de demostración, con el parámetro @p,
+        /// como texto (null si no hay fila o es NULL); también ejecuta un UPDATE.
+        /// </summary>
+        public static string Valor(string sql, object p = null)
+        {
+            string cadena = File.ReadAllLines(Path.Combine(Base, "connections.ini")).First(l => l.StartsWith("connection=")).Substring("connection=".Length);
+            using (var cn = new MySqlConnection(cadena))
+            using (var cmd = new MySqlCommand(sql, cn))
+            {
+                cn.Open();
+                cmd.Parameters.AddWithValue("@p", p);
+                object o = cmd.ExecuteScalar();
+                return o == null || o is DBNull ? null : o is DateTime ? ((DateTime)o).ToString("yyyy-MM-ddTHH:mm:ss") : Convert.ToString(o, System.Globalization.CultureInfo.InvariantCulture);
+            }
         }
 
         public void Dispose()

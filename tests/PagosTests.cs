@@ -23,8 +23,8 @@ namespace tests
             GenCFDI gen = Entorno.Nuevo();
             string uuid = Apoyo.TimbrarVentaConAnticipo(gen);
 
-            string factura = Apoyo.Valor("SELECT uf_FolioSAT FROM cfdi WHERE uf_IVenta = 3 AND uf_Tipo = 3");
-            Assert.Equal("2", Apoyo.Valor("SELECT uf_Tipo FROM cfdi WHERE uf_FolioSAT = @p AND uf_aplcxc = 31 AND uf_IDCxC = 3", uuid));
+            string factura = Entorno.Valor("SELECT uf_FolioSAT FROM cfdi WHERE uf_IVenta = 3 AND uf_Tipo = 3");
+            Assert.Equal("2", Entorno.Valor("SELECT uf_Tipo FROM cfdi WHERE uf_FolioSAT = @p AND uf_aplcxc = 31 AND uf_IDCxC = 3", uuid));
             XElement c = Apoyo.Xml(uuid);
             Assert.Equal("P", (string)c.Attribute("TipoDeComprobante"));
             Assert.Equal("06000", (string)c.Attribute("LugarExpedicion"));
@@ -52,8 +52,8 @@ namespace tests
             });
             Assert.False(gen.IsError, gen.GetMsgLastError());
 
-            Assert.Equal("0", Apoyo.Valor("SELECT COUNT(*) FROM cfdi WHERE uf_aplcxc = 41"));
-            Assert.Equal(gen.UUIdSat, Apoyo.Valor("SELECT uf_FolioSAT FROM cfdi WHERE uf_aplcxc = 42 AND uf_Tipo = 2"));
+            Assert.Equal("0", Entorno.Valor("SELECT COUNT(*) FROM cfdi WHERE uf_aplcxc = 41"));
+            Assert.Equal(gen.UUIdSat, Entorno.Valor("SELECT uf_FolioSAT FROM cfdi WHERE uf_aplcxc = 42 AND uf_Tipo = 2"));
             XElement dr = Apoyo.Xml(gen.UUIdSat).Descendants(Apoyo.Pago10 + "DoctoRelacionado").Single();
             Assert.Equal("A1B2C3D4-0004-4E5F-8A9B-000000000004", (string)dr.Attribute("IdDocumento"));
             Assert.Equal("2", (string)dr.Attribute("NumParcialidad"));
@@ -77,7 +77,7 @@ namespace tests
             });
             Assert.True(gen.IsError);
             Assert.Equal("Proceso cancelado por el usuario...", gen.GetMsgLastError());
-            Assert.Equal("2", Apoyo.Valor("SELECT COUNT(*) FROM cfdi WHERE uf_Tipo = 2"));
+            Assert.Equal("2", Entorno.Valor("SELECT COUNT(*) FROM cfdi WHERE uf_Tipo = 2"));
         }
 
         [Fact]
@@ -94,8 +94,8 @@ namespace tests
             });
             Assert.True(r, gen.GetMsgLastError());
             Assert.Contains("Se ha enviado la petición de cancelación correctamente.", textos);
-            Assert.Equal("1", Apoyo.Valor("SELECT StatusCancelacion FROM cfdi WHERE uf_FolioSAT = @p AND uf_Tipo = 2", uuid));
-            Assert.Equal("0", Apoyo.Valor("SELECT StatusCancelacion FROM cfdi WHERE uf_IVenta = 3"));
+            Assert.Equal("1", Entorno.Valor("SELECT StatusCancelacion FROM cfdi WHERE uf_FolioSAT = @p AND uf_Tipo = 2", uuid));
+            Assert.Equal("0", Entorno.Valor("SELECT StatusCancelacion FROM cfdi WHERE uf_IVenta = 3"));
             Assert.Contains("\"motivo\":\"02\"", File.ReadAllText(Path.Combine(Apoyo.Timbrados, uuid + ".cancelado")));
             Assert.Equal("1", gen.StatusCancelacion);
         }
@@ -117,7 +117,7 @@ namespace tests
             Assert.Contains("Pagos timbrados [CFDI 3.3]", textos);
             Assert.Contains("B1C2D3E4-0082-4F5A-9B8C-000000000082", gen.GetMsgLastError());
             Assert.Equal("", gen.StatusCancelacion);
-            Assert.Equal("0", Apoyo.Valor("SELECT SUM(StatusCancelacion) FROM cfdi WHERE uf_IDCxC = 8"));
+            Assert.Equal("0", Entorno.Valor("SELECT SUM(StatusCancelacion) FROM cfdi WHERE uf_IDCxC = 8"));
         }
     }
 
@@ -186,19 +186,5 @@ namespace tests
             return XDocument.Load(Path.Combine(Timbrados, uuid + ".xml")).Root;
         }
 
-        /// <summary>
-        /// Primer valor de una consulta a la base de demostración (con @p opcional), como texto.
-        /// </summary>
-        public static string Valor(string sql, string p = null)
-        {
-            string cnn = File.ReadAllLines(Path.Combine(Entorno.Base, "connections.ini")).First(l => l.StartsWith("connection=")).Substring(11);
-            using (var c = new MySqlConnection(cnn))
-            using (var cmd = new MySqlCommand(sql, c))
-            {
-                c.Open();
-                cmd.Parameters.AddWithValue("@p", p);
-                return Convert.ToString(cmd.ExecuteScalar());
-            }
-        }
     }
 }

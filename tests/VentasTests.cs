@@ -31,8 +31,8 @@ namespace tests
             Assert.Equal("I", c.GetAttribute("TipoDeComprobante"));
             Assert.Equal("01", c.GetAttribute("FormaPago"));
             Assert.Equal("1146.74", c.GetAttribute("Total"));
-            Assert.Equal("3", ApoyoVentas.Valor("SELECT uf_Tipo FROM cfdi WHERE uf_IVenta = 1 AND uf_FolioSAT = @p", gen.UUIdSat));
-            Assert.Equal("True", ApoyoVentas.Valor("SELECT Timbrado FROM venta WHERE Sys_PK = @p", 1));
+            Assert.Equal("3", Entorno.Valor("SELECT uf_Tipo FROM cfdi WHERE uf_IVenta = 1 AND uf_FolioSAT = @p", gen.UUIdSat));
+            Assert.Equal("True", Entorno.Valor("SELECT Timbrado FROM venta WHERE Sys_PK = @p", 1));
             Assert.Contains("r5.decimales.cmd.exe 1 demo", ApoyoVentas.Bitacora().Skip(antes));
         }
 
@@ -46,7 +46,7 @@ namespace tests
             Assert.Equal("PPD", c.GetAttribute("MetodoPago"));
             Assert.Equal("99", c.GetAttribute("FormaPago"));
             // La sentencia A20BC6F9E5AB45428EBB14A66B26CC00 pasa el UUID a la cuenta por cobrar
-            Assert.Equal(gen.UUIdSat, ApoyoVentas.Valor("SELECT uf_FolioSAT FROM dcxc WHERE IVenta = @p", 2));
+            Assert.Equal(gen.UUIdSat, Entorno.Valor("SELECT uf_FolioSAT FROM dcxc WHERE IVenta = @p", 2));
         }
 
         [Fact]
@@ -60,7 +60,7 @@ namespace tests
             Assert.Equal("290.00", c.GetAttribute("Total"));
             // Sin el diálogo nadie elige las facturas relacionadas: el CFDI sale sin CfdiRelacionados
             Assert.Null(ApoyoVentas.Nodo(c, "CfdiRelacionados"));
-            Assert.Equal("3", ApoyoVentas.Valor("SELECT uf_Tipo FROM cfdi WHERE uf_IVenta = 5 AND uf_FolioSAT = @p", gen.UUIdSat));
+            Assert.Equal("3", Entorno.Valor("SELECT uf_Tipo FROM cfdi WHERE uf_IVenta = 5 AND uf_FolioSAT = @p", gen.UUIdSat));
         }
 
         [Fact]
@@ -73,7 +73,7 @@ namespace tests
             gen.GetDoctoVenta(9);
             Assert.True(gen.IsError);
             Assert.Equal("El documento solicitado no esta soportado.", gen.GetMsgLastError());
-            Assert.Equal("1", ApoyoVentas.Valor("SELECT COUNT(*) FROM cfdi WHERE uf_IVenta IN (6, @p)", 9));
+            Assert.Equal("1", Entorno.Valor("SELECT COUNT(*) FROM cfdi WHERE uf_IVenta IN (6, @p)", 9));
         }
 
         [Theory]
@@ -91,7 +91,7 @@ namespace tests
             // Total = SubTotal - Descuento + TotalImpuestosTrasladados
             Func<XmlElement, string, decimal> n = (e, a) => e.HasAttribute(a) ? decimal.Parse(e.GetAttribute(a), CultureInfo.InvariantCulture) : 0m;
             Assert.Equal(n(c, "Total"), n(c, "SubTotal") - n(c, "Descuento") + n(ApoyoVentas.Nodo(c, "Impuestos"), "TotalImpuestosTrasladados"));
-            Assert.Equal("3", ApoyoVentas.Valor("SELECT uf_Tipo FROM cfdi WHERE uf_IVenta = " + venta + " AND uf_FolioSAT = @p", gen.UUIdSat));
+            Assert.Equal("3", Entorno.Valor("SELECT uf_Tipo FROM cfdi WHERE uf_IVenta = " + venta + " AND uf_FolioSAT = @p", gen.UUIdSat));
         }
 
         [Fact]
@@ -123,29 +123,11 @@ namespace tests
     }
 
     /// <summary>
-    /// Apoyos de las pruebas de ventas, descargas y cancelaciones: consultas directas a la base
-    /// de demostración, el XML timbrado y las líneas de companions.log.
+    /// Apoyos de las pruebas de ventas, descargas y cancelaciones: el XML timbrado y las líneas
+    /// de companions.log.
     /// </summary>
     internal static class ApoyoVentas
     {
-        static readonly string Cadena = File.ReadAllLines(Path.Combine(Entorno.Base, "connections.ini"))
-            .First(l => l.StartsWith("connection=")).Substring("connection=".Length);
-
-        /// <summary>
-        /// Primer valor de la consulta (como texto; null si no hay fila) con el parámetro @p; también ejecuta un UPDATE.
-        /// </summary>
-        public static string Valor(string sql, object p)
-        {
-            using (var cn = new MySqlConnection(Cadena))
-            using (var cmd = new MySqlCommand(sql, cn))
-            {
-                cn.Open();
-                cmd.Parameters.AddWithValue("@p", p);
-                object o = cmd.ExecuteScalar();
-                return o == null || o is DBNull ? null : o is DateTime ? ((DateTime)o).ToString("yyyy-MM-ddTHH:mm:ss") : Convert.ToString(o);
-            }
-        }
-
         /// <summary>
         /// El Comprobante timbrado que guardó el sustituto de timbrado.
         /// </summary>
