@@ -38,6 +38,7 @@ namespace talnoza.genCFDI33
                 catch (Exception)
                 {
                     DB.RollBack();
+                    throw;
                 }
                 finally { DB.Close(); }
                 return "Exito";

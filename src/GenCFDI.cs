@@ -710,19 +710,17 @@ namespace talnoza.genCFDI33
                         dImpuestos = Math.Round(Convert.ToDecimal(Prod["IEPS"]), CanDecRoundBDC);
                         d_IepsProd = 0;
                         ConceptoTraslado TrasladoConcepto;
-                        if (dImpuestos > 0)
+                        // A rate field whose first part is only "%" leaves out the IEPS line, as
+                        // "%" does for IVA below; the product is still added to the CFDI.
+                        if (dImpuestos > 0 && Prod["pIeps"].ToString().Split('|')[0] != "%")
                         {
-                            // A rate field whose first part is only "%" makes continue skip the
-                            // rest of this row, including AgregarConcepto, so that product is not
-                            // added to the CFDI.
-                            if (Prod["pIeps"].ToString().Split('|')[0] == "%") { continue; }
                             TrasladoConcepto = new ConceptoTraslado();
                             string iKey = "IEPS|";
                             // The rate column holds "<percent>|...". Only the part before the
                             // first '|' is used. For example, "8|..." gives 8 / 100 = 0.08.
                             Tasa = Convert.ToDecimal(Prod["pIeps"].ToString().Split('|')[0].Replace("%", "")) / 100;
                             TrasladoConcepto.TasaOCuota = Math.Round(Tasa, 6);
-                            iKey += Tasa.ToString();
+                            iKey += Tasa.ToString(System.Globalization.CultureInfo.InvariantCulture);
                             TrasladoConcepto.Decimales = CanDecRoundBDC;
                             // The IEPS base is importe minus discount. For example, 100.00 - 10.00
                             // = 90.00, and at 0.08 the tax is 7.20.
@@ -754,7 +752,7 @@ namespace talnoza.genCFDI33
                                 TrasladoConcepto.Decimales = CanDecRoundBDC;
                                 Tasa = Convert.ToDecimal(Prod["pIva"].ToString().Split('|')[0].Replace("%", "")) / 100;
                                 TrasladoConcepto.TasaOCuota = Math.Round(Tasa, 6);
-                                iKey += Tasa.ToString();
+                                iKey += Tasa.ToString(System.Globalization.CultureInfo.InvariantCulture);
                                 // The IVA base includes this product's IEPS. For example, (100.00
                                 // - 10.00 + 7.20) × 0.16 = 15.552, which rounds to 15.55.
                                 TrasladoConcepto.Base = Math.Round(oConcepto.importe - oConcepto.Descuento + d_IepsProd, CanDecRoundBDC);
@@ -1285,7 +1283,7 @@ namespace talnoza.genCFDI33
                         CanDecRoundMoneda = 2;
                     }
                     if (!(DoctoCFDI.Moneda == "MXN" || DoctoCFDI.Moneda == "XXX"))
-                        DoctoCFDI.TipoCambio = Math.Round(Convert.ToDecimal(dt.Rows[0]["TipoCambio"]), CanDecRoundMoneda);
+                        DoctoCFDI.TipoCambio = Math.Round(Convert.ToDecimal(dt.Rows[0]["TipoCambio"]), 6);
 
                     Utils.ValuesTemp.Add("TImpuestos", Math.Round(Convert.ToDecimal(dt.Rows[0]["Impuestos"]), CanDecRoundBDC));
                     Utils.ValuesTemp.Add("TIVA", Math.Round(Convert.ToDecimal(dt.Rows[0]["IVA"]), CanDecRoundBDC));
@@ -1406,14 +1404,13 @@ namespace talnoza.genCFDI33
                             dIeps = Math.Round(Convert.ToDecimal(Prod["IEPS"]), CanDecRoundBDC);
                             d_IepsProd = 0;
 
-                            if (dIeps > 0)
+                            if (dIeps > 0 && Prod["pIeps"].ToString().Split('|')[0] != "%")
                             {
-                                if (Prod["pIeps"].ToString().Split('|')[0] == "%") { continue; }
                                 talnoza.cfdi.v33.ConceptoTraslado Traslado1 = new talnoza.cfdi.v33.ConceptoTraslado();
                                 string iKey = "IEPS|";
                                 IVA = Convert.ToDecimal(Prod["pIeps"].ToString().Split('|')[0].Replace("%", "")) / 100;
                                 Traslado1.TasaOCuota = Math.Round(IVA, 6);
-                                iKey += IVA.ToString();
+                                iKey += IVA.ToString(System.Globalization.CultureInfo.InvariantCulture);
                                 Traslado1.Decimales = CanDecRoundBDC;
                                 Traslado1.Base = Math.Round(oConcepto.importe - oConcepto.Descuento, CanDecRoundBDC);
                                 Traslado1.Importe = Math.Round(Traslado1.Base * IVA, CanDecRoundBDC);
@@ -1439,7 +1436,7 @@ namespace talnoza.genCFDI33
                                     Traslado1.Decimales = CanDecRoundBDC;
                                     IVA = Convert.ToDecimal(Prod["pIva"].ToString().Split('|')[0].Replace("%", "")) / 100;
                                     Traslado1.TasaOCuota = Math.Round(IVA, 6);
-                                    iKey += IVA.ToString();
+                                    iKey += IVA.ToString(System.Globalization.CultureInfo.InvariantCulture);
                                     Traslado1.Base = Math.Round(oConcepto.importe - oConcepto.Descuento + d_IepsProd, CanDecRoundBDC);
                                     Traslado1.Importe = Math.Round(Traslado1.Base * IVA, CanDecRoundBDC);
                                     dImpuestostotal += Traslado1.Importe;
@@ -1656,7 +1653,10 @@ namespace talnoza.genCFDI33
             decimal d_impuesto;
             string pXML;
             string Documento;
+            decimal TipoCambio;
             Dictionary<decimal, decimal> Traslados = new Dictionary<decimal, decimal>();
+            //Tasas de los grupos de IVA: los grupos sólo se separan por tasa
+            HashSet<decimal> TasasIva = new HashSet<decimal>();
             try
             {
                 pIsError = false;
@@ -1723,6 +1723,7 @@ namespace talnoza.genCFDI33
                     }
 
                     Documento = Convert.ToString(dt.Rows[0]["Notas"]);
+                    TipoCambio = Convert.ToDecimal(dt.Rows[0]["TipoCambio"]);
                 }
                 //Forma de pago fija
                 DoctoCFDI.FormaDePago = "01";
@@ -1767,6 +1768,7 @@ namespace talnoza.genCFDI33
                     //Documento en dólares
                     dt1 = Utils.QueryData.datatable("E976EA5A817011E99FA6000C29061517", Params) as DataTable;
                     DoctoCFDI.Moneda = "USD";
+                    DoctoCFDI.TipoCambio = Math.Round(TipoCambio, 6);
                     extranjero = true;
                 }
 
@@ -1844,9 +1846,8 @@ namespace talnoza.genCFDI33
                                 d_impuesto = Math.Round(Convert.ToDecimal(drImp["Imp1"]), CanDecRoundBDC);
                                 d_t_IVA = Math.Round(Convert.ToDecimal(drImp["Imp3"]), CanDecRoundBDC);
 
-                                if (d_impuesto > 0)
+                                if (d_impuesto > 0 && drImp["Tasa1"].ToString().Split('|')[0] != "%")
                                 {
-                                    if (drImp["Tasa1"].ToString().Split('|')[0] == "%") { continue; }
                                     //Tasa de IEPS de la fila
                                     TasaIeps = Math.Round(Convert.ToDecimal(drImp["Tasa1"].ToString().Split('|')[0].Replace("%", "")) / 100, 6);
                                     // For example, valor 50.00, cantidad 2 and descuento 10.00
@@ -1920,6 +1921,7 @@ namespace talnoza.genCFDI33
                                                     // example, 90.00 + 7.20 = 97.20, and × 0.16 = 15.55.
                                                     BaseIva = Math.Round((cantidad * valor) - descuento + dImporteIeps, CanDecRoundBDC);
                                                     importeIvaConceto = Math.Round(BaseIva * TasaIva, CanDecRoundBDC);
+                                                    TasasIva.Add(TasaIva);
                                                     if (GrupoIvaImporte.ContainsKey(TasaIva))
                                                     {
                                                         GrupoIvaImporte[TasaIva] += BaseIva;
@@ -1939,6 +1941,7 @@ namespace talnoza.genCFDI33
                                     {
                                         BaseIva = Math.Round((cantidad * valor) - descuento + dImporteIeps, CanDecRoundBDC);
                                         importeIvaConceto = Math.Round(BaseIva * TasaIva, CanDecRoundBDC);
+                                        TasasIva.Add(TasaIva);
                                         if (GrupoIvaImporte.ContainsKey(TasaIva))
                                         {
                                             GrupoIvaImporte[TasaIva] += BaseIva;
@@ -1996,6 +1999,7 @@ namespace talnoza.genCFDI33
                                         {
                                             BaseIva = Math.Round((cantidad * valor) - descuento + dImporteIeps, CanDecRoundBDC);
                                             importeIvaConceto = Math.Round(BaseIva * TasaIva, CanDecRoundBDC);
+                                            TasasIva.Add(TasaIva);
                                             if (GrupoIvaImporte.ContainsKey(TasaIva))
                                             {
                                                 GrupoIvaImporte[TasaIva] += BaseIva;
@@ -2015,9 +2019,6 @@ namespace talnoza.genCFDI33
 
                         //Agrupar los traslados del concepto por tasa
                         decimal ClaveExento = 0.0000m;
-                        // Decimal equality compares value, not scale, so 0.16000000m matches a key
-                        // stored as 0.160000 from Math.Round(..., 6).
-                        decimal Clave16 = 0.16000000m;
                         decimal IVAConcepto = 0;
 
                         foreach (KeyValuePair<decimal, decimal> iEx in GrupoIvaImporte)
@@ -2027,11 +2028,11 @@ namespace talnoza.genCFDI33
 
                                 if (iEx.Key == iIva.Key)
                                 {
-                                    // Key 0 (exempt-rate group) or 0.16 is emitted as IVA "002" at
-                                    // that rate, with Importe = Base × rate. Any other matching
-                                    // key takes the else branch, which treats it as an IEPS "003"
-                                    // group.
-                                    if (iEx.Key.Equals(ClaveExento) || iIva.Key.Equals(Clave16))
+                                    // Key 0 (exempt-rate group) or an IVA rate (TasasIva) is
+                                    // emitted as IVA "002" at that rate, with Importe = Base ×
+                                    // rate. Any other matching key takes the else branch, which
+                                    // treats it as an IEPS "003" group.
+                                    if (iEx.Key.Equals(ClaveExento) || TasasIva.Contains(iIva.Key))
                                     {
                                         CptoTraslado = new talnoza.cfdi.v33.ConceptoTraslado();
                                         CptoTraslado.Decimales = this.CanDecRoundBDC;
@@ -2111,10 +2112,10 @@ namespace talnoza.genCFDI33
                         Traslado.impuesto = talnoza.cfdi.v33.ImpuestosTrasladados.IEPS;
                         Traslado.TipoFactor = "Tasa";
                         Traslado.TasaOCuota = Math.Round(d.Key, 6);
-                        // In the header summary, only 0.16 and 0 are written as IVA. Every other
-                        // rate key is written as IEPS, because Traslados here is keyed by rate
-                        // alone and does not carry the tax type.
-                        if (d.Key == 0.16m || d.Key == 0.0m)
+                        // In the header summary, the IVA rates (TasasIva) and 0 are written as
+                        // IVA. Every other rate key is written as IEPS, because Traslados here is
+                        // keyed by rate alone and does not carry the tax type.
+                        if (TasasIva.Contains(d.Key) || d.Key == 0.0m)
                             Traslado.impuesto = talnoza.cfdi.v33.ImpuestosTrasladados.IVA;
                         d_t_impuestos += Math.Round(d.Value, CanDecRoundMoneda);
                         DoctoCFDI.Impuestos.AgregarTraslado(Traslado);
@@ -2444,6 +2445,10 @@ namespace talnoza.genCFDI33
                 pLastError = ex;
                 return false;
             }
+            finally
+            {
+                d.Dispose();
+            }
         }
 
         /// <summary>
@@ -2603,6 +2608,8 @@ namespace talnoza.genCFDI33
                     try
                     {
                         Data = RemoveBom(ObtenerCfdi(CtaTimbrado, PwdCtaTimbrado, Rfc, IdSat));            
+                        // ObtenerCfdi informa su error por pIsError; la copia local no se toca.
+                        if (pIsError) throw pLastError;
                     }
                     catch(Exception ex)
                     {

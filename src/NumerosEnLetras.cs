@@ -161,8 +161,9 @@ namespace talnoza.genCFDI33
             // branches changes the words produced.
             string Num2Text = "";
 
-            // Negative numbers match none of the small cases and reach the final branch; they are
-            // not spelled as negatives.
+            // Negative numbers are spelled by their absolute value; they are not spelled as
+            // negatives.
+            if (value < 0) value = Math.Abs(value);
             if (value == 0) Num2Text = "CERO";
 
             else if (value == 1) Num2Text = "UNO";

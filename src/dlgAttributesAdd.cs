@@ -84,7 +84,7 @@ namespace talnoza.genCFDI33
         {
             InitializeComponent();
             this.Icon = talnoza.genCFDI33.Properties.Resources.CFDI2;
-            // relacionados starts empty, and Aceptar appends the credit-note list to it.
+            // relacionados starts empty, and Aceptar fills it with the credit-note list.
             relacionados = new List<string>();
         }
 
@@ -148,6 +148,8 @@ namespace talnoza.genCFDI33
                     if (relacionados == null) {
                         relacionados = new List<string>();
                     }
+                    // Un Aceptar rechazado pudo haberla llenado ya: se copia de nuevo.
+                    relacionados.Clear();
                     // listBoxrelacionados is only ever given strings by the two add handlers, and
                     // this String loop variable depends on that.
                     foreach (String str in listBoxrelacionados.Items)
@@ -181,6 +183,13 @@ namespace talnoza.genCFDI33
             // before.
             if(flag == true)
             {
+                if (cboTipoRel.SelectedItem == null)
+                {
+                    tabControl1.SelectedTab = tabPage3;
+                    Utils.Advertencia("Es necesario seleccione el tipo de relación.");
+                    cboTipoRel.Focus();
+                    return;
+                }
                 UUIDTipRel = ((CboItm)cboTipoRel.SelectedItem).Value;
                 p--;
                 UUIDaRel = new string[lbxUUIDadd.Items.Count];
@@ -417,7 +426,7 @@ namespace talnoza.genCFDI33
             // A hyphenated UUID has 36 characters (8-4-4-4-12); spaces are not counted.
             if (txtUUIDRel.Text.Replace(" ", "").Length != 36)
             {
-                tabControl1.SelectedIndex = 2;
+                tabControl1.SelectedTab = tabPage3;
                 Utils.Advertencia("Debe ingresar un UUID válido. \n\rEjemplo: dummyf99e-4c12-4c56-b9ae-01a01273e4f");
                 txtUUIDRel.Focus();
                 txtUUIDRel.SelectAll();
@@ -425,7 +434,7 @@ namespace talnoza.genCFDI33
             }
             if (txtUUIDRel.Text == "")
             {
-                tabControl1.SelectedIndex = 2;
+                tabControl1.SelectedTab = tabPage3;
                 Utils.Advertencia("Debe ingresar un UUID a agregar.");
                 txtUUIDRel.Focus();
                 txtUUIDRel.SelectAll();
@@ -438,7 +447,7 @@ namespace talnoza.genCFDI33
             {
                 if (((CboItm)lbxUUIDadd.Items[i]).Value == txtUUIDRel.Text)
                 {
-                    tabControl1.SelectedIndex = 2;
+                    tabControl1.SelectedTab = tabPage3;
                     Utils.Advertencia("El UUID que intenta ingresar ya ésta agregado a la lista.");
                     txtUUIDRel.Focus();
                     txtUUIDRel.SelectAll();
@@ -457,7 +466,7 @@ namespace talnoza.genCFDI33
         {
             if(lbxUUIDadd.SelectedItem == null)
             {
-                tabControl1.SelectedIndex = 2;
+                tabControl1.SelectedTab = tabPage3;
                 Utils.Advertencia("Debe seleccionar de la lista el UIID que desea quitar.");
                 return;
             }

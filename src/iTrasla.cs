@@ -33,13 +33,13 @@ namespace talnoza.genCFDI33
             {
                 case "IVA":
                     Tipo = tipoiTrasla.iva;
-                    // The rate is parsed with the current culture's decimal separator. For
-                    // example, "IVA|0.16" gives Tipo iva and Tasa 0.16.
-                    Tasa = Convert.ToDecimal(Items[1]);
+                    // The rate is always written with a dot, whatever the culture. For example,
+                    // "IVA|0.16" gives Tipo iva and Tasa 0.16.
+                    Tasa = Convert.ToDecimal(Items[1], System.Globalization.CultureInfo.InvariantCulture);
                     break;
                 case "IEPS":
                     Tipo = tipoiTrasla.ieps;
-                    Tasa = Convert.ToDecimal(Items[1]);
+                    Tasa = Convert.ToDecimal(Items[1], System.Globalization.CultureInfo.InvariantCulture);
                     break;
             }
         }

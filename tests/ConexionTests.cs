@@ -73,6 +73,10 @@ namespace tests
             Assert.Equal("0", Entorno.Valor("SELECT COUNT(*) FROM AplCxC WHERE AplicadoA = @p", 4));
             // Los abonos de otras cuentas no se tocan
             Assert.Equal("2", Entorno.Valor("SELECT COUNT(*) FROM AplCxC WHERE AplicadoA = @p", 8));
+            // La cuenta de la venta 2 no tiene abonos: la suma falla, se deshace y se informa
+            textos = Dialogos.Responder(() => r = new Correcciones().ResetAbonos(2, "demo"), Dialogos.Cerrar);
+            Assert.NotEqual("Exito", r);
+            Assert.Equal(new[] { r }, textos);
         }
 
         [Fact]

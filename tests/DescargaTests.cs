@@ -64,6 +64,9 @@ namespace tests
             Entorno.Valor("UPDATE variables SET Valor = @p WHERE Nombre = 'FXCA101'", "XYZ010101AB1");
             gen.DownloadCfdi(uuid, true);
             Assert.True(gen.IsError);
+            // La descarga fallida no borra la copia local
+            Assert.StartsWith("[1101] Excepción al obtener el comprobante CFDI.", gen.GetMsgLastError());
+            Assert.Contains("UUID=\"" + uuid + "\"", File.ReadAllText(Path.Combine(gen.PathCfdiExplorer, uuid + ".xml")));
         }
 
         [Fact]

@@ -61,6 +61,8 @@ namespace tests
             Assert.Equal("00/100", NumerosEnLetras.ParteDecimal(7m));
             Assert.Equal("29/100", NumerosEnLetras.ParteDecimal(1146.29d));
             Assert.Equal("", NumerosEnLetras.ParteEntera("mil"));
+            // Un importe negativo se escribe sin signo
+            Assert.Equal("DOCE", NumerosEnLetras.ParteEntera(-12.50m));
         }
 
         [Fact]

@@ -88,10 +88,77 @@ namespace tests
             Assert.Equal(moneda, c.GetAttribute("Moneda"));
             Assert.Equal("XAXX010101000", ApoyoVentas.Nodo(c, "Receptor").GetAttribute("Rfc"));
             Assert.Equal(total, c.GetAttribute("Total"));
+            Assert.Equal(moneda == "USD" ? "17.250000" : "", c.GetAttribute("TipoCambio"));
             // Total = SubTotal - Descuento + TotalImpuestosTrasladados
             Func<XmlElement, string, decimal> n = (e, a) => e.HasAttribute(a) ? decimal.Parse(e.GetAttribute(a), CultureInfo.InvariantCulture) : 0m;
             Assert.Equal(n(c, "Total"), n(c, "SubTotal") - n(c, "Descuento") + n(ApoyoVentas.Nodo(c, "Impuestos"), "TotalImpuestosTrasladados"));
             Assert.Equal("3", Entorno.Valor("SELECT uf_Tipo FROM cfdi WHERE uf_IVenta = " + venta + " AND uf_FolioSAT = @p", gen.UUIdSat));
+        }
+
+        [Fact]
+        public void PartidaConIepsDeTasaSoloPorcientoSeQuedaEnElCfdi()
+        {
+            // El producto 2 (partidas 12 y 121) y la partida 51 llevan IEPS con la tasa "%|Sin IEPS"
+            Entorno.Valor("UPDATE producto SET IImpuesto1 = 4 WHERE Sys_PK = @p", 2);
+            Entorno.Valor("UPDATE dventa SET IEPS = 20 WHERE Sys_PK = @p", 51);
+            Func<XmlElement, string, decimal> n = (e, a) => e.HasAttribute(a) ? decimal.Parse(e.GetAttribute(a), CultureInfo.InvariantCulture) : 0m;
+            foreach (var timbrar in new Action<GenCFDI>[] { g => g.GetDoctoVenta(1), g => g.GetDoctoVenta(5), g => g.GenFacturaGlobal(10) })
+            {
+                GenCFDI gen = Entorno.Nuevo();
+                timbrar(gen);
+                Assert.False(gen.IsError, gen.GetMsgLastError());
+                XmlElement c = ApoyoVentas.Timbrado(gen.UUIdSat);
+                XmlNodeList conceptos = ApoyoVentas.Nodo(c, "Conceptos").ChildNodes;
+                decimal importes = conceptos.Cast<XmlElement>().Sum(e => n(e, "Importe"));
+                Assert.Equal(n(c, "SubTotal"), importes);
+                Assert.Equal(n(c, "Total"), n(c, "SubTotal") - n(c, "Descuento") + n(ApoyoVentas.Nodo(c, "Impuestos"), "TotalImpuestosTrasladados"));
+                // Cada partida (y cada ticket de la global) conserva su IVA
+                Assert.All(conceptos.Cast<XmlElement>(), e => Assert.NotNull(ApoyoVentas.Nodo(e, "Impuestos")));
+            }
+        }
+
+        [Fact]
+        public void TipoCambioDeNotaDeCreditoConSeisDecimales()
+        {
+            Entorno.Valor("UPDATE venta SET Moneda = 'USD', TipoCambio = @p WHERE Sys_PK = 5", 19.123456m);
+            GenCFDI gen = Entorno.Nuevo();
+            gen.GetDoctoVenta(5);
+            Assert.False(gen.IsError, gen.GetMsgLastError());
+            Assert.Equal("19.123456", ApoyoVentas.Timbrado(gen.UUIdSat).GetAttribute("TipoCambio"));
+        }
+
+        [Fact]
+        public void FacturaGlobalConIvaDeOchoPorCiento()
+        {
+            Entorno.Valor("UPDATE impuesto SET Tasa = @p WHERE Sys_PK = 1", "8|IVA 8%");
+            GenCFDI gen = Entorno.Nuevo();
+            gen.GenFacturaGlobal(14);
+            Assert.False(gen.IsError, gen.GetMsgLastError());
+            XmlElement c = ApoyoVentas.Timbrado(gen.UUIdSat);
+            XmlElement tr = (XmlElement)ApoyoVentas.Nodo(ApoyoVentas.Nodo(c, "Impuestos"), "Traslados").FirstChild;
+            Assert.Equal("0.080000", tr.GetAttribute("TasaOCuota"));
+            Assert.Equal("002", tr.GetAttribute("Impuesto"));
+            Assert.Equal("002", ((XmlElement)c.SelectSingleNode("//*[local-name()='Concepto']//*[local-name()='Traslado']")).GetAttribute("Impuesto"));
+        }
+
+        [Fact]
+        public void VentaConComaDecimalEnLaCulturaConservaLasTasas()
+        {
+            CultureInfo antes = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var t = new iTrasla();
+                t.analizaClave("IVA|0.16");
+                Assert.Equal(0.16m, t.Tasa);
+                GenCFDI gen = Entorno.Nuevo();
+                gen.GetDoctoVenta(1);
+                Assert.False(gen.IsError, gen.GetMsgLastError());
+                XmlElement c = ApoyoVentas.Timbrado(gen.UUIdSat);
+                var tasas = ApoyoVentas.Nodo(ApoyoVentas.Nodo(c, "Impuestos"), "Traslados").ChildNodes.Cast<XmlElement>().Select(e => e.GetAttribute("TasaOCuota"));
+                Assert.Equal(new[] { "0.080000", "0.160000" }, tasas.OrderBy(x => x));
+            }
+            finally { Thread.CurrentThread.CurrentCulture = antes; }
         }
 
         [Fact]
