@@ -121,11 +121,12 @@ namespace tests
         {
             GenCFDI gen = Entorno.Nuevo();
             int antes = ApoyoVentas.Bitacora().Length;
+            // Uno a la vez: los acompañantes escriben en la misma bitácora y dos a la vez pueden pisarse.
             gen.CallExeProgram("r5.decimales.cmd.exe", "7 demo");
-            gen.CallTalnozaCfdiEmail("correo 1");
-            gen.CallTalnozaCFDIPrintConfig("impresion 2");
             Assert.True(ApoyoVentas.EsperarLinea(antes, "r5.decimales.cmd.exe 7 demo"));
+            gen.CallTalnozaCfdiEmail("correo 1");
             Assert.True(ApoyoVentas.EsperarLinea(antes, "talnoza.cfdiemail.exe correo 1"));
+            gen.CallTalnozaCFDIPrintConfig("impresion 2");
             Assert.True(ApoyoVentas.EsperarLinea(antes, "CFDIPrintConfig.exe impresion 2"));
             var textos = Dialogos.Responder(() => gen.CallExeProgram("no.existe.exe", "x"), Dialogos.Cerrar);
             Assert.Equal(new[] { "El ejecutable: \"no.existe.exe\" no existe" }, textos);
