@@ -7,7 +7,7 @@ using Xunit;
 namespace tests
 {
     /// <summary>
-    /// Cancelación del CFDI de una venta con el diálogo de motivo (issue 4).
+    /// Cancelación del CFDI de una venta con el diálogo de motivo.
     /// </summary>
     [Collection("bd")]
     public class CancelacionTests

@@ -8,7 +8,7 @@ using Xunit;
 namespace tests
 {
     /// <summary>
-    /// Conexión a la base de datos, consultas sueltas y correcciones (issue 2).
+    /// Conexión a la base de datos, consultas sueltas y correcciones.
     /// </summary>
     [Collection("bd")]
     public class ConexionTests

@@ -12,7 +12,7 @@ using Xunit;
 namespace tests
 {
     /// <summary>
-    /// Envío de un CFDI por correo (SenMailCfdi) al SMTP de la demostración, 127.0.0.1:2525 (issue 5).
+    /// Envío de un CFDI por correo (SenMailCfdi) al SMTP de la demostración, 127.0.0.1:2525.
     /// </summary>
     [Collection("bd")]
     public class CorreoTests : IDisposable

@@ -8,7 +8,7 @@ using Xunit;
 namespace tests
 {
     /// <summary>
-    /// Descarga, impresión y exportación de los CFDI y programas acompañantes (issue 4).
+    /// Descarga, impresión y exportación de los CFDI y programas acompañantes.
     /// </summary>
     [Collection("bd")]
     public class DescargaTests

@@ -9,7 +9,7 @@ namespace tests
 {
     /// <summary>
     /// Diálogo de atributos adicionales (dlgAttributesAdd): su icono y la relación de facturas de
-    /// una nota de crédito (issue 5).
+    /// una nota de crédito.
     /// </summary>
     [Collection("bd")]
     public class DialogosTests

@@ -13,7 +13,7 @@ using Xunit;
 namespace tests
 {
     /// <summary>
-    /// Certificados, validación contra XSD y el CFDI de una venta de contado (issue 3).
+    /// Certificados, validación contra XSD y el CFDI de una venta de contado.
     /// </summary>
     [Collection("bd")]
     public class DocumentoTests

@@ -10,7 +10,7 @@ using Xunit;
 namespace tests
 {
     /// <summary>
-    /// CFDI de pago (GetDoctoPago / CfdiPago) y su cancelación (CancelarPago) (issue 5).
+    /// CFDI de pago (GetDoctoPago / CfdiPago) y su cancelación (CancelarPago).
     /// </summary>
     [Collection("bd")]
     public class PagosTests

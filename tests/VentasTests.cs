@@ -11,7 +11,7 @@ using Xunit;
 namespace tests
 {
     /// <summary>
-    /// Timbrado de ventas, notas de crédito y facturas globales; cuenta de timbrado (issue 4).
+    /// Timbrado de ventas, notas de crédito y facturas globales; cuenta de timbrado.
     /// </summary>
     [Collection("bd")]
     public class VentasTests
