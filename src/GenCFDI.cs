@@ -1081,13 +1081,13 @@ namespace talnoza.genCFDI33
                     return;
                 }
                 Utils.WaitCursorInitialize();
-                booksSettings = new XmlReaderSettings();
-                booksSettings.ValidationType = ValidationType.Schema;
-                booksSettings.ValidationFlags |= XmlSchemaValidationFlags.ReportValidationWarnings;
-                booksSettings.ValidationEventHandler += new System.Xml.Schema.ValidationEventHandler(booksSettingsValidationEventHandler);
-                booksSettings.Schemas.Add(null, PathXSD);
+                XSDSettings = new XmlReaderSettings();
+                XSDSettings.ValidationType = ValidationType.Schema;
+                XSDSettings.ValidationFlags |= XmlSchemaValidationFlags.ReportValidationWarnings;
+                XSDSettings.ValidationEventHandler += new System.Xml.Schema.ValidationEventHandler(XSDSettingsValidationEventHandler);
+                XSDSettings.Schemas.Add(null, PathXSD);
                 s = new MemoryStream(Encoding.UTF8.GetBytes(pXml));
-                XmlReader reader = XmlReader.Create(s, booksSettings);
+                XmlReader reader = XmlReader.Create(s, XSDSettings);
                 ErrorXSDValidation = "";
                 // The whole document is read only to trigger validation; the handler collects
                 // warnings and errors.
@@ -1113,8 +1113,8 @@ namespace talnoza.genCFDI33
                 Utils.WaitCursorDispose();
             }
         }
-        XmlReaderSettings booksSettings;
-        void booksSettingsValidationEventHandler(object sender, ValidationEventArgs e)
+        XmlReaderSettings XSDSettings;
+        void XSDSettingsValidationEventHandler(object sender, ValidationEventArgs e)
         {
             if (e.Severity == XmlSeverityType.Warning)
             {
@@ -1621,11 +1621,11 @@ namespace talnoza.genCFDI33
             Pr.add("p_pk", pk);
             try
             {
-                using (DataTable indat = Utils.QueryData.datatable("A20BC6F9E5AB45428EBB14A66B26CC0012", Pr) as DataTable)
+                using (DataTable dtImp = Utils.QueryData.datatable("A20BC6F9E5AB45428EBB14A66B26CC0012", Pr) as DataTable)
                 {
-                    int iSar = Convert.ToInt32(indat.Rows[0]["pTasa"]);
+                    int itasa = Convert.ToInt32(dtImp.Rows[0]["pTasa"]);
 
-                    if (iSar == 1)
+                    if (itasa == 1)
                     {
                         return 0;
                     }
