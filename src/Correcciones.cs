@@ -31,8 +31,8 @@ namespace talnoza.genCFDI33
                     Record oRec = new Record("sys_pk", sys_pk);
                     // Finds the receivable (dcxc) row that belongs to the sale through its Iventa
                     // column.
-                    int gSys_pk_dCxC = (int)DB.GetScalar("Select sys_pk from dcxc where Iventa = @sys_pk;", oRec);
-                    getSys_dCxC(DB, gSys_pk_dCxC);
+                    int sys_pk_dCxC = (int)DB.GetScalar("Select sys_pk from dcxc where Iventa = @sys_pk;", oRec);
+                    restaurarSaldo_dCxC(DB, sys_pk_dCxC);
                     DB.Commit();
                 }
                 catch (Exception)
@@ -54,7 +54,7 @@ namespace talnoza.genCFDI33
         /// Restores the open balance of a dcxc row by adding back everything that was applied to
         /// it.
         /// </summary>
-        private void getSys_dCxC(Database DB, int sys_pk)
+        private void restaurarSaldo_dCxC(Database DB, int sys_pk)
         {
             Record oRec = new Record("sys_pk", sys_pk);
             // This call also deletes the applied rows, so it must run inside the same transaction
